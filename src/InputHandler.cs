@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public delegate void TouchEvent(TouchInfo touchInfo);
-
 public class TouchInfo
 {
 
