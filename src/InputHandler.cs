@@ -47,7 +47,7 @@ public class InputHandler : Singleton<InputHandler>
 	public event TouchEvent TouchTap;
 
 	private const float DPI_DEFAULT = 96f;
-	private const float DPI_TO_MM = 3.937f;
+	private const float DPI_TO_MM = 0.03937f;
 	private List<TouchInfo> touchInfoList = new List<TouchInfo>();
 	private bool mouseDown = false;
 
@@ -83,8 +83,8 @@ public class InputHandler : Singleton<InputHandler>
 
 					float distance = Vector2.Distance(touchInfo.position, touchInfo.startPosition) / mm;
 					// A tap must end within tapTime seconds and within tapRange units of its
-					// start, one unit being dpi * DPI_TO_MM pixels; at the 96 dpi fallback a unit
-					// is about 378 pixels.
+					// start, one unit being dpi * DPI_TO_MM pixels, a millimetre; at the 96 dpi
+					// fallback a unit is about 3.78 pixels.
 					if(Time.time - touchInfo.startTime <= tapTime && distance <= tapRange)
 					{
 						TouchTap(touchInfo);

@@ -404,7 +404,11 @@ public class Level : Singleton<Level> {
 		Entity topText = null;
 
 		if(winningPlayer == player1 && player1.dead == false){
+			botText = botWinText;
+			topText = topLoseText;
 		} else if (winningPlayer == player2 && player2.dead == false){
+			botText = botLoseText;
+			topText = topWinText;
 		} else {
 			botText = botDrawText;
 			topText = topDrawText;

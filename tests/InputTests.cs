@@ -44,4 +44,25 @@ public class InputTests {
 		Assert.Equal(new Vector2(0, 1), level.player1.direction);
 		Assert.Equal(new Vector2(0, -1), level.player2.direction);
 	}
+
+	[Fact]
+	public void AQuickFlickMovesWhileATouchWithinThreeMillimetresShoots() {
+		Level level = Play.Round("blocks", "off");
+		Engine.Touch(0, TouchPhase.Began, 800, 400);
+		Engine.Step();
+		Engine.Touch(0, TouchPhase.Ended, 800, 430);
+		Engine.Step(0.3f);
+		Assert.Equal(new Vector2(3, 1), level.player1.GetGridPosition());
+		Play.Tap(0, 805, 405);
+		Assert.Equal(1, Play.Count("sound player_shoot"));
+
+		// At 400 dpi three millimetres are 47 pixels, so the same flick is a tap.
+		Screen.dpi = 400;
+		Engine.Step(0.6f);
+		Engine.Touch(0, TouchPhase.Began, 800, 400);
+		Engine.Step();
+		Engine.Touch(0, TouchPhase.Ended, 800, 430);
+		Engine.Step();
+		Assert.Equal(2, Play.Count("sound player_shoot"));
+	}
 }

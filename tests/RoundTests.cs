@@ -258,4 +258,25 @@ public class RoundTests {
 		Assert.Equal(0.5f, shadow.material.color.a);
 		Assert.True(shadow.enabled);
 	}
+
+	[Fact]
+	public void TheEndScreenShowsTheWinnersAndLosersTexts() {
+		Level level = Play.Round("blocks", "off");
+		level.player2.MoveToGridPosition(new Vector2(3, 3));
+		Engine.Key("1");
+		Engine.Step(3);
+		Assert.True(level.botWinText.gameObject.activeSelf && level.topLoseText.gameObject.activeSelf);
+		Assert.Equal(-8, level.botWinText.transform.position.y, 3);
+		Assert.Equal(8, level.topLoseText.transform.position.y, 3);
+		Assert.False(level.botDrawText.gameObject.activeSelf);
+
+		Play.Tap(0, 540, 400);
+		Engine.Step(1.5f);
+		Assert.False(level.botWinText.gameObject.activeSelf);
+		level.player1.MoveToGridPosition(new Vector2(0, 0));
+		Engine.Key("2");
+		Engine.Step(3);
+		Assert.True(level.botLoseText.gameObject.activeSelf && level.topWinText.gameObject.activeSelf);
+		Assert.Equal(-16, level.botWinText.transform.position.y, 3);
+	}
 }

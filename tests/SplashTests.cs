@@ -75,6 +75,6 @@ public class SplashTests {
 		Play.Fresh();
 		Program.Main(new[] { Path.Combine(System.AppContext.BaseDirectory, "round.txt") });
 		Assert.Contains("sound player_bump", Play.Output);
-		Assert.EndsWith("over", Play.Output.TrimEnd());
+		Assert.EndsWith("over: player 1 wins", Play.Output.TrimEnd());
 	}
 }
