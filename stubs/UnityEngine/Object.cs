@@ -64,8 +64,6 @@ namespace UnityEngine {
 			Engine.objects.Add(this);
 		}
 
-		public GameObject() : this("New Game Object") {}
-
 		public Transform transform { get { return (Transform)components[0]; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
@@ -123,7 +121,7 @@ namespace UnityEngine {
 		internal bool started;
 
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public string tag { get { return gameObject.tag; } }
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 
@@ -177,10 +175,7 @@ namespace UnityEngine {
 			set { localRotation = parent != null ? Quaternion.Inverse(parent.rotation) * value : value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
