@@ -75,13 +75,13 @@ public class Player : Entity {
 
 		// Handle ninja mode transition
 		fadeTimer += Time.deltaTime;
-		// In timed mode the fade waits for first input and timeToNinja seconds after start, and
-		// runs once until Flash resets it.
-		if( Modifiers.CheckModifier( "ninja", "always" ) ||
+		// In timed mode the fade waits for first input and timeToNinja seconds after start; in both
+		// modes it runs once until Flash resets it.
+		if( ( Modifiers.CheckModifier( "ninja", "always" ) ||
 			( Modifiers.CheckModifier( "ninja", "timed" ) &&
 		    Singleton<Level>.Instance.inputReceived && 
-		    Time.time - Singleton<Level>.Instance.startTime >= Singleton<Level>.Instance.timeToNinja && 
-		    faded == false ) ) {
+		    Time.time - Singleton<Level>.Instance.startTime >= Singleton<Level>.Instance.timeToNinja ) ) && 
+		    faded == false ) {
 
 			SpriteRenderer sprite = GetComponent<SpriteRenderer>();
 

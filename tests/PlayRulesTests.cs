@@ -80,7 +80,9 @@ public class PlayRulesTests {
 		Assert.Equal(0, p1.shadow.renderer.material.color.a);
 		Assert.True(p1.ninjaMode);
 		Assert.NotNull(GameObject.Find("Smoke(Clone)"));
-		Assert.Contains("sound smoke_player", Play.Output);
+		Assert.Equal(2, Play.Count("sound smoke_player"));
+		Engine.Step(0.2f);
+		Assert.Equal(2, Play.Count("sound smoke_player"));
 		p1.Flash();
 		Assert.Equal(1, sprite.color.a);
 	}
