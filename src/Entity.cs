@@ -126,9 +126,9 @@ public class Entity : MonoBehaviour {
 					shadow.GetComponent<SpriteRenderer>().color = color;
 				} else if( shadow != null && shadow.renderer != null ) {
 					color = shadow.renderer.material.color;
-					// A non-sprite shadow gets half the delta, since it rests at 0.5 alpha when
-					// fully shown.
-					color.a = initialAlpha + deltaAlpha * time * 0.5f;
+					// A non-sprite shadow gets half the sprite's alpha, since it rests at 0.5 alpha
+					// when fully shown.
+					color.a = ( initialAlpha + deltaAlpha * time ) * 0.5f;
 					shadow.renderer.material.color = color;
 				}
 
@@ -344,7 +344,7 @@ public class Entity : MonoBehaviour {
 	public void Hit() {
 		hitsTaken++;
 		// Breaks once hits reach hitPoints; further hits only raise the counter.
-		if( hitsTaken >= hitPoints )
+		if( hitsTaken >= hitPoints && dead == false )
 			Break();
 	}
 
@@ -365,6 +365,8 @@ public class Entity : MonoBehaviour {
 		// Renderers are hidden only after the swell finishes, so the pop is visible before the
 		// particles spawn.
 		yield return new WaitForSeconds( expandTime );
+		if( dead == false )
+			yield break;
 		if( GetComponent<SpriteRenderer>() ) {
 			GetComponent<SpriteRenderer>().enabled = false;
 		}

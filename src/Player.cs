@@ -68,8 +68,9 @@ public class Player : Entity {
 		if( transitioning == false && bufferedInput != Vector2.zero ) {
 
 			// Buffered input replays only once all tweens finish.
-			Move( bufferedInput );
+			Vector2 input = bufferedInput;
 			bufferedInput = Vector2.zero;
+			Move( input );
 
 		}
 
@@ -173,6 +174,7 @@ public class Player : Entity {
 			stillTime = -1;
 		}
 		stillTimer = 0;
+		hitsTaken = 0;
 
 		ninjaMode = false;
 		frozen = false;

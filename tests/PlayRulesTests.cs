@@ -21,6 +21,13 @@ public class PlayRulesTests {
 		Assert.True(block.dead);
 		Shoot("1");
 		Assert.False(level.player2.dead);
+		level.End(2);
+		Engine.Step(3);
+		Play.Tap(0, 540, 400);
+		Engine.Step(1.5f);
+		level.player2.MoveToGridPosition(new Vector2(3, 3));
+		Shoot("1");
+		Assert.False(level.player2.dead);
 		Shoot("1");
 		Assert.True(level.player2.dead && level.over);
 	}

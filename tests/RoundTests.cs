@@ -257,6 +257,9 @@ public class RoundTests {
 		level.player1.ShowShadow();
 		Assert.Equal(0.5f, shadow.material.color.a);
 		Assert.True(shadow.enabled);
+		level.player1.Hide(0.5f);
+		Engine.Step(0.6f);
+		Assert.Equal(0, shadow.material.color.a);
 	}
 
 	[Fact]
