@@ -274,7 +274,7 @@ public class Level : Singleton<Level> {
 		this.blocks = new List<Entity>();
 		while(this.blocks.Count < blocksToPlace)
 		{
-			int index = Mathf.FloorToInt(Random.value * possibleBlocks.Count);
+			int index = Mathf.FloorToInt(Random.value * possibleBlocks.Count) % possibleBlocks.Count;
 			Vector2 blockPos = possibleBlocks[index];
 			possibleBlocks.RemoveAt(index);
 			SpawnBlock(blockPos);
@@ -338,7 +338,7 @@ public class Level : Singleton<Level> {
 			}
 		}
 
-		int index = Mathf.FloorToInt(Random.value * possibleBlocks.Count);
+		int index = Mathf.FloorToInt(Random.value * possibleBlocks.Count) % possibleBlocks.Count;
 		Vector2 blockPos = possibleBlocks[index];
 		SpawnBlock(blockPos);
 	}
@@ -635,8 +635,8 @@ public class Level : Singleton<Level> {
 			{
 				animator.SetTrigger("Exit");
 				splashExiting = true;
-				StartCoroutine(StartGame(0.5f));
 			}
+			if(splashExiting) StartCoroutine(StartGame(0.5f));
 		}
 
 		if(this.over == true) return;
