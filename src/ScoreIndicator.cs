@@ -83,7 +83,6 @@ public class ScoreIndicator : MonoBehaviour {
 					else 
 						rows += Vector3.right * blockSpacing;
 				}
-				blockSpacingSet = blockSpacing;
 
 			}
 			if (player == 0) {
@@ -93,6 +92,7 @@ public class ScoreIndicator : MonoBehaviour {
 				p2OriginSet = p2Origin;
 			}
 		}
+		blockSpacingSet = blockSpacing;
 
 	}
 

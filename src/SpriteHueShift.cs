@@ -11,7 +11,7 @@ public class SpriteHueShift : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		ren = GetComponent<SpriteRenderer>();
-		color = Mathf.FloorToInt(Random.value * stops.Length);
+		color = Mathf.FloorToInt(Random.value * stops.Length) % stops.Length;
 		ren.color = stops[color];
 		timer = 0F;
 	}

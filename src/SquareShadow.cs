@@ -22,6 +22,7 @@ public class SquareShadow : MonoBehaviour {
 
 			if (shapeCollider == null) {
 				Debug.LogWarning("No PolygonCollider2D found.");
+				enabled = false;
 				return;
 			}
 		}
