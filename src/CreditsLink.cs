@@ -24,7 +24,7 @@ public class CreditsLink : MonoBehaviour {
 		if( Singleton<Level>.Instance.inSplash == false )
 			return;
 
-		Vector3 targetPoint = Camera.main.ScreenToWorldPoint( (Vector3) touch.position );
+		Vector3 targetPoint = Camera.main.ScreenToWorldPoint( touch.position );
 
 		if( collider2D.OverlapPoint( targetPoint ) )
 			touchedBy = touch.fingerId;
@@ -36,7 +36,7 @@ public class CreditsLink : MonoBehaviour {
 			return;
 
 		if( touch.fingerId == touchedBy ) {
-			Vector3 targetPoint = Camera.main.ScreenToWorldPoint( (Vector3) touch.position );
+			Vector3 targetPoint = Camera.main.ScreenToWorldPoint( touch.position );
 			if( collider2D.OverlapPoint( targetPoint ) ) {
 				Singleton<Level>.Instance.urlOpened = true;
 				Application.OpenURL( linkUrl );

@@ -216,7 +216,7 @@ public class Player : Entity {
 				}
 			} else {
 				
-				SmoothRotate( Utils.SignAngle( (Vector2)Vector3.up, inputDirection ), 
+				SmoothRotate( Utils.SignAngle( Vector2.up, inputDirection ), 
 				              turnTime * speedModifier * ( inputDirection == -direction ? 2 : 1) );
 
 				Singleton<AudioController>.Instance.Play( "player_rotate" );
