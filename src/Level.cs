@@ -168,7 +168,6 @@ public class Level : Singleton<Level> {
 
 		// Tiles are rebuilt only when the size actually changed.
 		if(gridDimensions != oldGridDimensions){
-			this.gridDimensions = gridDimensions;
 			GetComponent<TileGrid>().UpdateTiles();
 		}
 
@@ -284,8 +283,7 @@ public class Level : Singleton<Level> {
 			// Each block is mirrored through the board centre so both corners face the same
 			// layout. On an odd board the centre mirrors to itself, is already taken and gets no
 			// twin. Pairs can overshoot blocksToPlace by one.
-			Vector2 otherPos;
-			otherPos = new Vector2();
+			Vector2 otherPos = new Vector2();
 			otherPos.x = gridDimensions.x - 1 - blockPos.x;
 			otherPos.y = gridDimensions.y - 1 - blockPos.y;
 			if(possibleBlocks.IndexOf(otherPos) != -1)

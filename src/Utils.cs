@@ -19,8 +19,7 @@ public static class Utils {
 	/// A positive angle in degrees turns counter-clockwise: (1, 0) by 90 gives (0, 1).
 	/// </summary>
 	public static Vector2 RotateVector2(Vector2 vector, float angle) {
-		Vector2 outputVector;
-		outputVector = new Vector2();
+		Vector2 outputVector = new Vector2();
 
 		angle *= Mathf.Deg2Rad;
 
